@@ -22,6 +22,11 @@ public static partial class Autocast
     public static Dtype? ComputeDtype => AutocastScope.Current;
 
     /// <summary>
+    /// Whether an <see cref="AutocastScope"/> is open on this thread.
+    /// </summary>
+    public static bool IsEnabled => AutocastScope.Current is not null;
+
+    /// <summary>
     /// Casts a floating-point tensor to the present autocast compute dtype, returning it
     /// unchanged when no autocast scope is open. Non-floating tensors are never cast. The cast
     /// is a differentiable node: incoming gradients are cast back to the tensor's dtype.

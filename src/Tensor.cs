@@ -1660,13 +1660,13 @@ public sealed class Tensor : IDisposable
         return Produce(result, new Dtype(effective), Device, resultShape, this);
     }
 
-    public Tensor Amax(long[] dim, bool keepdim = false)
+    public Tensor Amax(long[] dim, bool keepDim = false)
     {
         // Unlike Sum and Mean, Amax has no reduce-everything default, so dim must be given.
         ArgumentNullException.ThrowIfNull(dim, nameof(dim));
-        long[] resultShape = ShapeMath.Reduce(shape, dim, keepdim);
+        long[] resultShape = ShapeMath.Reduce(shape, dim, keepDim);
 
-        ScorchHandle result = ScorchOp.Invoke(() => Operators.amax(handle.Value, dim, keepdim));
+        ScorchHandle result = ScorchOp.Invoke(() => Operators.amax(handle.Value, dim, keepDim));
 
         return Produce(result, Dtype, Device, resultShape, this);
     }
