@@ -743,8 +743,8 @@ public static class Operators
     public static nint lt_Tensor(nint self, nint other)
         => new Call("lt", "Tensor").A(self).A(other).Tensor();
 
-    public static nint lu_solve(nint self, nint LUData, nint LUPivots)
-        => new Call("lu_solve").A(self).A(LUData).A(LUPivots).Tensor();
+    public static nint lu_solve(nint self, nint lUData, nint lUPivots)
+        => new Call("lu_solve").A(self).A(lUData).A(lUPivots).Tensor();
 
     public static nint mH(nint self)
         => new Call("mH").A(self).Tensor();
@@ -1183,8 +1183,8 @@ public static class Operators
     public static nint transpose_int(nint self, long dim0, long dim1)
         => new Call("transpose", "int").A(self).A(dim0).A(dim1).Tensor();
 
-    public static (nint, nint) triangular_solve(nint self, nint A, bool upper, bool transpose, bool unitriangular)
-        => new Call("triangular_solve").A(self).A(A).A(upper).A(transpose).A(unitriangular).Tensors2();
+    public static (nint, nint) triangular_solve(nint self, nint a, bool upper, bool transpose, bool unitriangular)
+        => new Call("triangular_solve").A(self).A(a).A(upper).A(transpose).A(unitriangular).Tensors2();
 
     public static nint tril(nint self, long diagonal)
         => new Call("tril").A(self).A(diagonal).Tensor();
