@@ -146,8 +146,14 @@ public sealed class ActivationObserver
         }
 
         // Example: absMax 12.7 with int8 gives 12.7 / 127 = 0.1. An all-zero window is floored
-        // first, giving 1e-12 / 127 instead of 0.
+        // first, giving 1e-12 / 127 instead of 0. Float16 would round that to 0, so its scale is
+        // floored at the smallest Float16 above 0.
         var scale = System.Math.Max(this.absMax, ScaleFloor) / this.scheme.QMax;
+        if (this.dtype == Dtype.Float16)
+        {
+            scale = System.Math.Max(scale, (double)System.Half.Epsilon);
+        }
+
         return Tensor.Full([1], (Scalar)scale, this.dtype, this.device);
     }
 }

@@ -108,9 +108,10 @@ public sealed class QuantizedTensor : IDisposable
 
         // Values and zero points are cast to the scale dtype, so the subtraction and multiply run
         // in floating point. For example, q = -50, zp = 0 and s = 0.02 give -1.0.
-        Tensor promoted = values.Cast(scales.Dtype);
-        Tensor zeroCast = zeroPoints.Cast(scales.Dtype);
-        return promoted.Sub(zeroCast).Mul(scales);
+        using Tensor promoted = values.Cast(scales.Dtype);
+        using Tensor zeroCast = zeroPoints.Cast(scales.Dtype);
+        using Tensor centred = promoted.Sub(zeroCast);
+        return centred.Mul(scales);
     }
 
     /// <summary>Reconstructs a floating-point tensor from this quantized tensor.</summary>
@@ -306,12 +307,14 @@ public sealed class QuantizedTensor : IDisposable
         // because the packed values hold half the rows.
         long groups = scales.Shape[0];
         long fanOut = scales.Shape[2];
-        Tensor unpacked = UnpackNibbles(values.Cast(scales.Dtype));
+        using Tensor cast = values.Cast(scales.Dtype);
+        using Tensor unpacked = UnpackNibbles(cast);
         long fanIn = unpacked.Shape[0];
         // For example, 64 packed rows unpack to 128, and with 4 groups each group is 32 rows wide.
-        Tensor grouped = unpacked.Reshape([groups, fanIn / groups, fanOut]);
-        Tensor recentred = grouped.Sub(zeroPoints.Cast(scales.Dtype));
-        Tensor rescaled = recentred.Mul(scales);
+        using Tensor grouped = unpacked.Reshape([groups, fanIn / groups, fanOut]);
+        using Tensor zeroCast = zeroPoints.Cast(scales.Dtype);
+        using Tensor recentred = grouped.Sub(zeroCast);
+        using Tensor rescaled = recentred.Mul(scales);
         return rescaled.Reshape([fanIn, fanOut]);
     }
 
@@ -349,19 +352,20 @@ public sealed class QuantizedTensor : IDisposable
     {
         long byteCount = packed.Shape[0];
         long fanOut = packed.Shape[1];
-        Tensor offset = Tensor.Full([1], 8f, packed.Dtype, packed.Device);
-        Tensor sixteen = Tensor.Full([1], 16f, packed.Dtype, packed.Device);
+        using Tensor offset = Tensor.Full([1], 8f, packed.Dtype, packed.Device);
+        using Tensor sixteen = Tensor.Full([1], 16f, packed.Dtype, packed.Device);
         // For example, 93 / 16 floors to 5. The remainder is 93 - 80 = 13, so low = 5 and high =
         // -3.
-        Tensor quotient = packed.Div(16f);
-        Tensor high = quotient.Floor();
-        Tensor scaledHigh = high.Mul(sixteen);
-        Tensor remainder = packed.Sub(scaledHigh);
-        Tensor low = remainder.Sub(offset);
-        Tensor shiftedHigh = high.Sub(offset);
+        using Tensor quotient = packed.Div(16f);
+        using Tensor high = quotient.Floor();
+        using Tensor scaledHigh = high.Mul(sixteen);
+        using Tensor remainder = packed.Sub(scaledHigh);
+        using Tensor low = remainder.Sub(offset);
+        using Tensor shiftedHigh = high.Sub(offset);
         // Stacking on dim 1 gives [byteCount, 2, fanOut]. The reshape then interleaves low before
         // high, restoring the even/odd row order PackNibbles used.
-        return Tensor.Stack([low, shiftedHigh], dim: 1).Reshape([byteCount * 2, fanOut]);
+        using Tensor stacked = Tensor.Stack([low, shiftedHigh], dim: 1);
+        return stacked.Reshape([byteCount * 2, fanOut]);
     }
 
     /// <summary>

@@ -13,6 +13,11 @@ public sealed class RandomState
     private static RandomState processDefault = new(seed: 0);
 
     private readonly Random random;
+    /// <summary>
+    /// Guards the generator and the cached spare, so threads that share a state, such as the process
+    /// default, draw one at a time.
+    /// </summary>
+    private readonly Lock gate = new();
     private double? spareNormal;
 
     /// <summary>Initializes a new <see cref="RandomState"/>.</summary>
@@ -46,7 +51,10 @@ public sealed class RandomState
 
     /// <summary>Returns the next value from a uniform distribution over half-open <c>[low, high)</c>.</summary>
     public double NextUniform(double low, double high)
-        => low + (this.random.NextDouble() * (high - low));
+    {
+        using Lock.Scope held = this.gate.EnterScope();
+        return low + (this.random.NextDouble() * (high - low));
+    }
 
     /// <summary>
     /// Returns a random permutation of <c>[0, count)</c>, drawn from this state's uniform values.
@@ -76,6 +84,7 @@ public sealed class RandomState
     /// <summary>Returns the next value from a normal distribution with the given mean and standard deviation.</summary>
     public double NextNormal(double mean, double standardDeviation)
     {
+        using Lock.Scope held = this.gate.EnterScope();
         double normal;
         // Box–Muller yields two standard normals per draw. The cached one is scaled by the mean
         // and deviation of the call that consumes it.

@@ -1,3 +1,4 @@
+using System.Buffers;
 using System.Buffers.Binary;
 using System.Text.Json;
 
@@ -16,6 +17,9 @@ namespace Axiom.Core;
 public static class Safetensors
 {
     private const string MetadataKey = "__metadata__";
+
+    /// <summary>The size of the arrays a payload is read into.</summary>
+    private const int ChunkSize = 1 << 24;
 
     /// <summary>
     /// The upstream default cap on a shard's size: five gigabytes, so a shard
@@ -88,7 +92,7 @@ public static class Safetensors
         var header = new byte[checked((int)BinaryPrimitives.ReadUInt64LittleEndian(length))];
         stream.ReadExactly(header);
 
-        byte[] buffer = ReadToEnd(stream);
+        ReadOnlySequence<byte> buffer = ReadToEnd(stream);
         return Decode(header, buffer);
     }
 
@@ -141,7 +145,7 @@ public static class Safetensors
         return memory.ToArray();
     }
 
-    private static Dictionary<string, Tensor> Decode(byte[] headerBytes, byte[] buffer)
+    private static Dictionary<string, Tensor> Decode(byte[] headerBytes, ReadOnlySequence<byte> buffer)
     {
         JsonDocument document;
         try
@@ -168,7 +172,7 @@ public static class Safetensors
         }
     }
 
-    private static Tensor ReadTensor(string name, JsonElement descriptor, byte[] buffer)
+    private static Tensor ReadTensor(string name, JsonElement descriptor, ReadOnlySequence<byte> buffer)
     {
         try
         {
@@ -211,8 +215,10 @@ public static class Safetensors
                     $"Tensor '{name}' declares {end - start} bytes but its shape and dtype require {expected}.");
             }
 
+            // A tensor that spans two chunks is copied into one array.
+            ReadOnlySequence<byte> bytes = buffer.Slice(start, end - start);
             return Tensor.FromRawBytes(
-                buffer.AsSpan((int)start, (int)(end - start)), dtype, shape);
+                bytes.IsSingleSegment ? bytes.FirstSpan : bytes.ToArray(), dtype, shape);
         }
         catch (Exception exception) when (
             exception is KeyNotFoundException or InvalidOperationException or ArgumentException)
@@ -230,11 +236,38 @@ public static class Safetensors
         return value;
     }
 
-    private static byte[] ReadToEnd(Stream stream)
+    /// <summary>
+    /// Reads the rest of the stream in chunks, since one array holds at most about 2 GB and a shard
+    /// may hold more.
+    /// </summary>
+    private static ReadOnlySequence<byte> ReadToEnd(Stream stream)
     {
-        using var memory = new MemoryStream();
-        stream.CopyTo(memory);
-        return memory.ToArray();
+        Chunk first = null, last = null;
+        int read;
+        do
+        {
+            byte[] bytes = GC.AllocateUninitializedArray<byte>(ChunkSize);
+            read = stream.ReadAtLeast(bytes, ChunkSize, throwOnEndOfStream: false);
+            last = new Chunk(bytes.AsMemory(0, read), last);
+            first ??= last;
+        }
+        while (read == ChunkSize);
+
+        return new ReadOnlySequence<byte>(first, 0, last, last.Memory.Length);
+    }
+
+    /// <summary>One chunk of a payload, linked after the chunk before it.</summary>
+    private sealed class Chunk : ReadOnlySequenceSegment<byte>
+    {
+        public Chunk(ReadOnlyMemory<byte> memory, Chunk previous)
+        {
+            this.Memory = memory;
+            if (previous is not null)
+            {
+                this.RunningIndex = previous.RunningIndex + previous.Memory.Length;
+                previous.Next = this;
+            }
+        }
     }
 
     // ------------------------------------------------------------------ sharding

@@ -19,7 +19,7 @@ internal static class ShapeMath {
                 throw new ArgumentException($"Shapes [{Join(left)}] and [{Join(right)}] are not broadcast-compatible.");
             // If one side is 1 the result takes the other size, including 0, so [0] with [1] gives
             // [0].
-            result[rank - k] = Math.Max(a, b);
+            result[rank - k] = a == 1 ? b : a;
         }
         return result;
     }

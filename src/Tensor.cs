@@ -1027,8 +1027,9 @@ public sealed class Tensor : IDisposable
         // single-element tensors.
         IntPtr seed = gradient is null ? IntPtr.Zero : gradient.handle.Value;
         Operators._backward(handle.Value, [], seed, null, false);
-        // Keeps the seed tensor reachable until the backward pass that used its raw handle has
-        // returned. With no seed this call does nothing.
+        // Keeps this tensor and the seed reachable until the backward pass that used their raw
+        // handles has returned. With no seed the second call does nothing.
+        GC.KeepAlive(this);
         GC.KeepAlive(gradient);
     }
 
@@ -1790,7 +1791,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended._indices" />
     public Tensor Indices()
-        => FromInvocation(ScorchOp.Invoke(() => Operators._indices(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators._indices(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended._is_all_true" />
     public Tensor IsAllTrue()
@@ -1830,7 +1831,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended._to_dense" />
     public Tensor ToDense(ScalarType? dtype = null, bool? maskedGrad = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators._to_dense(Handle.Value, dtype, maskedGrad)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators._to_dense(Handle.Value, dtype, maskedGrad)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended._to_sparse" />
     public Tensor ToSparse(Layout? layout = null, long[] blocksize = null, long? denseDim = null)
@@ -1910,15 +1911,15 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.All()" />
     public Tensor All()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.all(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.all(Handle.Value)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.All(long,bool)" />
     public Tensor All(long dim, bool keepdim = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.all_dim(Handle.Value, dim, keepdim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.all_dim(Handle.Value, dim, keepdim)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.All(long[],bool)" />
     public Tensor All(long[] dim = null, bool keepdim = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.all_dims(Handle.Value, dim, keepdim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.all_dims(Handle.Value, dim, keepdim)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Aminmax" />
     public (Tensor Min, Tensor Max) Aminmax(long? dim = null, bool keepdim = false)
@@ -1935,15 +1936,15 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Any()" />
     public Tensor Any()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.any(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.any(Handle.Value)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Any(long,bool)" />
     public Tensor Any(long dim, bool keepdim = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.any_dim(Handle.Value, dim, keepdim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.any_dim(Handle.Value, dim, keepdim)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Any(long[],bool)" />
     public Tensor Any(long[] dim = null, bool keepdim = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.any_dims(Handle.Value, dim, keepdim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.any_dims(Handle.Value, dim, keepdim)), this.Dtype == Dtype.UInt8 ? Dtype.UInt8 : Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Arccos" />
     public Tensor Arccos()
@@ -1975,15 +1976,15 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Argsort(long,bool)" />
     public Tensor Argsort(long dim = -1, bool descending = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.argsort(Handle.Value, dim, descending)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.argsort(Handle.Value, dim, descending)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Argsort(bool,long,bool)" />
     public Tensor Argsort(bool stable, long dim = -1, bool descending = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.argsort_stable(Handle.Value, stable, dim, descending)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.argsort_stable(Handle.Value, stable, dim, descending)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Argwhere" />
     public Tensor Argwhere()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.argwhere(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.argwhere(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.AsStrided" />
     public Tensor AsStrided(long[] size, long[] stride, long? storageOffset = null)
@@ -2075,7 +2076,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.CcolIndices" />
     public Tensor CcolIndices()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.ccol_indices(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.ccol_indices(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Ceil" />
     public Tensor Ceil()
@@ -2127,7 +2128,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.ColIndices" />
     public Tensor ColIndices()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.col_indices(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.col_indices(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Copysign(Scalar)" />
     public Tensor Copysign(Scalar other)
@@ -2151,11 +2152,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.CountNonzero()" />
     public Tensor CountNonzero(long? dim = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.count_nonzero(Handle.Value, dim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.count_nonzero(Handle.Value, dim)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.CountNonzero(long[])" />
     public Tensor CountNonzero(long[] dim)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.count_nonzero_dim_IntList(Handle.Value, dim)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.count_nonzero_dim_IntList(Handle.Value, dim)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Cov" />
     public Tensor Cov(long correction = 1, Tensor fweights = null, Tensor aweights = null)
@@ -2167,29 +2168,29 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.CrowIndices" />
     public Tensor CrowIndices()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.crow_indices(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.crow_indices(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Cummax" />
     public (Tensor Values, Tensor Indices) Cummax(long dim)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.cummax(Handle.Value, dim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Cummin" />
     public (Tensor Values, Tensor Indices) Cummin(long dim)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.cummin(Handle.Value, dim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Cumprod" />
     public Tensor Cumprod(long dim, ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.cumprod(Handle.Value, dim, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.cumprod(Handle.Value, dim, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Cumsum" />
     public Tensor Cumsum(long dim, ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.cumsum(Handle.Value, dim, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.cumsum(Handle.Value, dim, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Data" />
     public Tensor Data()
@@ -2313,11 +2314,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.FloatPower(Scalar)" />
     public Tensor FloatPower(Scalar exponent)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.float_power_Tensor_Scalar(Handle.Value, exponent.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.float_power_Tensor_Scalar(Handle.Value, exponent.Raw)), Dtype.Float64, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.FloatPower(Tensor)" />
     public Tensor FloatPower(Tensor exponent)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.float_power_Tensor_Tensor(Handle.Value, exponent.Handle.Value)), this.Dtype, this.Device, this, exponent);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.float_power_Tensor_Tensor(Handle.Value, exponent.Handle.Value)), Dtype.Float64, this.Device, this, exponent);
 
     /// <inheritdoc cref="TensorExtended.Floor" />
     public Tensor Floor()
@@ -2355,9 +2356,9 @@ public sealed class Tensor : IDisposable
     public (Tensor Mantissa, Tensor Exponent) Frexp()
     {
         (ScorchHandle m, ScorchHandle e) = ScorchOp.Invoke(() => Operators.frexp_Tensor(Handle.Value));
-        // The mantissa and exponent are wrapped separately, each with this tensor as its operand
-        // and with its shape read from its own handle.
-        return (FromInvocation(m, this.Dtype, this.Device, this), FromInvocation(e, this.Dtype, this.Device, this));
+        // The mantissa and exponent are wrapped separately, each with its shape read from its own
+        // handle. Only the mantissa has this tensor as its operand; the exponent is Int32.
+        return (FromInvocation(m, this.Dtype, this.Device, this), FromInvocation(e, Dtype.Int32, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Gcd" />
@@ -2366,11 +2367,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Ge(Scalar)" />
     public Tensor Ge(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.ge_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.ge_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Ge(Tensor)" />
     public Tensor Ge(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.ge_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.ge_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Geqrf" />
     public (Tensor A, Tensor Tau) Geqrf()
@@ -2385,27 +2386,27 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Greater(Scalar)" />
     public Tensor Greater(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Greater(Tensor)" />
     public Tensor Greater(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.GreaterEqual(Scalar)" />
     public Tensor GreaterEqual(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_equal_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_equal_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.GreaterEqual(Tensor)" />
     public Tensor GreaterEqual(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_equal_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.greater_equal_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Gt(Scalar)" />
     public Tensor Gt(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.gt_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.gt_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Gt(Tensor)" />
     public Tensor Gt(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.gt_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.gt_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Hardshrink" />
     public Tensor Hardshrink(Scalar? lambd = null)
@@ -2490,31 +2491,31 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Isclose" />
     public Tensor Isclose(Tensor other, double rtol = 1e-05, double atol = 1e-08, bool equalNan = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isclose(Handle.Value, other.Handle.Value, rtol, atol, equalNan)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isclose(Handle.Value, other.Handle.Value, rtol, atol, equalNan)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Isfinite" />
     public Tensor Isfinite()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isfinite(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isfinite(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Isinf" />
     public Tensor Isinf()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isinf(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isinf(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Isnan" />
     public Tensor Isnan()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isnan(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isnan(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Isneginf" />
     public Tensor Isneginf()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isneginf(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isneginf(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Isposinf" />
     public Tensor Isposinf()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isposinf(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isposinf(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Isreal" />
     public Tensor Isreal()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.isreal(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.isreal(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Istft" />
     public Tensor Istft(
@@ -2540,7 +2541,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Kthvalue(long k, long dim = -1, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.kthvalue(Handle.Value, k, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Lcm" />
@@ -2553,11 +2554,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Le(Scalar)" />
     public Tensor Le(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.le_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.le_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Le(Tensor)" />
     public Tensor Le(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.le_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.le_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Lerp(Tensor,Scalar)" />
     public Tensor Lerp(Tensor end, Scalar weight)
@@ -2569,19 +2570,19 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Less(Scalar)" />
     public Tensor Less(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.less_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.less_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Less(Tensor)" />
     public Tensor Less(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.less_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.less_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.LessEqual(Scalar)" />
     public Tensor LessEqual(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.less_equal_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.less_equal_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.LessEqual(Tensor)" />
     public Tensor LessEqual(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.less_equal_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.less_equal_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Lgamma" />
     public Tensor Lgamma()
@@ -2621,19 +2622,19 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.LogicalAnd" />
     public Tensor LogicalAnd(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_and(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_and(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.LogicalNot" />
     public Tensor LogicalNot()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_not(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_not(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.LogicalOr" />
     public Tensor LogicalOr(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_or(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_or(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.LogicalXor" />
     public Tensor LogicalXor(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_xor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.logical_xor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Logit" />
     public Tensor Logit(double? eps = null)
@@ -2645,11 +2646,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Lt(Scalar)" />
     public Tensor Lt(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.lt_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.lt_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Lt(Tensor)" />
     public Tensor Lt(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.lt_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.lt_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.LuSolve" />
     public Tensor LuSolve(Tensor lUData, Tensor lUPivots)
@@ -2699,7 +2700,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Max(long dim, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.max_dim(Handle.Value, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Max(Tensor)" />
@@ -2718,7 +2719,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Median(long dim, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.median_dim(Handle.Value, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Min()" />
@@ -2729,7 +2730,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Min(long dim, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.min_dim(Handle.Value, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Min(Tensor)" />
@@ -2748,7 +2749,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Mode(long dim = -1, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.mode(Handle.Value, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Moveaxis(long,long)" />
@@ -2793,7 +2794,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Nanmean" />
     public Tensor Nanmean(long[] dim = null, bool keepdim = false, ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.nanmean(Handle.Value, dim, keepdim, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.nanmean(Handle.Value, dim, keepdim, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Nanmedian()" />
     public Tensor Nanmedian()
@@ -2803,12 +2804,12 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Nanmedian(long dim, bool keepdim = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.nanmedian_dim(Handle.Value, dim, keepdim));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Nansum" />
     public Tensor Nansum(long[] dim = null, bool keepdim = false, ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.nansum(Handle.Value, dim, keepdim, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.nansum(Handle.Value, dim, keepdim, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Narrow(long,long,long)" />
     public Tensor Narrow(long dim, long start, long length)
@@ -2824,11 +2825,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Ne(Scalar)" />
     public Tensor Ne(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.ne_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.ne_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Ne(Tensor)" />
     public Tensor Ne(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.ne_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.ne_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Negative" />
     public Tensor Negative()
@@ -2840,11 +2841,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Nonzero" />
     public Tensor Nonzero()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.nonzero(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.nonzero(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.NonzeroStatic" />
     public Tensor NonzeroStatic(long size, long fillValue = -1)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.nonzero_static(Handle.Value, size, fillValue)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.nonzero_static(Handle.Value, size, fillValue)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Norm(Scalar)" />
     public Tensor Norm(Scalar? p = null)
@@ -2852,11 +2853,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.NotEqual(Scalar)" />
     public Tensor NotEqual(Scalar other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.not_equal_Scalar(Handle.Value, other.Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.not_equal_Scalar(Handle.Value, other.Raw)), Dtype.Bool, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.NotEqual(Tensor)" />
     public Tensor NotEqual(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.not_equal_Tensor(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.not_equal_Tensor(Handle.Value, other.Handle.Value)), Dtype.Bool, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.NumpyT" />
     public Tensor NumpyT()
@@ -2900,11 +2901,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Prod()" />
     public Tensor Prod(ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.prod(Handle.Value, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.prod(Handle.Value, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Prod(long,bool)" />
     public Tensor Prod(long dim, bool keepdim = false, ScalarType? dtype = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.prod_dim_int(Handle.Value, dim, keepdim, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.prod_dim_int(Handle.Value, dim, keepdim, dtype)), ResolveDtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Put" />
     public Tensor Put(Tensor index, Tensor source, bool accumulate = false)
@@ -2983,7 +2984,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.RowIndices" />
     public Tensor RowIndices()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.row_indices(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.row_indices(Handle.Value)), Dtype.Int64, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Rsqrt" />
     public Tensor Rsqrt()
@@ -3023,7 +3024,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Signbit" />
     public Tensor Signbit()
-        => FromInvocation(ScorchOp.Invoke(() => Operators.signbit(Handle.Value)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.signbit(Handle.Value)), Dtype.Bool, this.Device);
 
     /// <inheritdoc cref="TensorExtended.Sin" />
     public Tensor Sin()
@@ -3064,14 +3065,14 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Sort(long dim = -1, bool descending = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.sort(Handle.Value, dim, descending));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Sort(bool,long,bool)" />
     public (Tensor Values, Tensor Indices) Sort(bool? stable, long dim = -1, bool descending = false)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.sort_stable(Handle.Value, stable, dim, descending));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.SparseMask" />
@@ -3182,11 +3183,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.To(ScalarType,bool,bool,MemoryFormat?)" />
     public Tensor To(ScalarType dtype, bool nonBlocking = false, bool copy = false, MemoryFormat? memoryFormat = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.to_dtype(Handle.Value, dtype, nonBlocking, copy, memoryFormat)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.to_dtype(Handle.Value, dtype, nonBlocking, copy, memoryFormat)), new Dtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.To(Tensor,bool,bool,MemoryFormat?)" />
     public Tensor To(Tensor other, bool nonBlocking = false, bool copy = false, MemoryFormat? memoryFormat = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.to_other(Handle.Value, other.Handle.Value, nonBlocking, copy, memoryFormat)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.to_other(Handle.Value, other.Handle.Value, nonBlocking, copy, memoryFormat)), other.Dtype, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.ToMkldnn" />
     public Tensor ToMkldnn(ScalarType? dtype = null)
@@ -3200,7 +3201,7 @@ public sealed class Tensor : IDisposable
     public (Tensor Values, Tensor Indices) Topk(long k, long dim = -1, bool largest = true, bool sorted = true)
     {
         (ScorchHandle v, ScorchHandle i) = ScorchOp.Invoke(() => Operators.topk(Handle.Value, k, dim, largest, sorted));
-        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, this.Dtype, this.Device, this));
+        return (FromInvocation(v, this.Dtype, this.Device, this), FromInvocation(i, Dtype.Int64, this.Device));
     }
 
     /// <inheritdoc cref="TensorExtended.Trace" />
@@ -3245,7 +3246,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.TypeAs" />
     public Tensor TypeAs(Tensor other)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.type_as(Handle.Value, other.Handle.Value)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.type_as(Handle.Value, other.Handle.Value)), other.Dtype, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Unflatten" />
     public Tensor Unflatten(long dim, long[] sizes)
@@ -3277,7 +3278,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.View(ScalarType)" />
     public Tensor View(ScalarType dtype)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.view_dtype(Handle.Value, dtype)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.view_dtype(Handle.Value, dtype)), new Dtype(dtype), this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.ViewAs" />
     public Tensor ViewAs(Tensor other)

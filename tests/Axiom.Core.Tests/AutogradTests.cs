@@ -1,3 +1,4 @@
+using Scorch.Bindings;
 using static Axiom.Core.Tests.Check;
 
 namespace Axiom.Core.Tests;
@@ -118,5 +119,9 @@ public class AutogradTests
         using Tensor flags = x.Cast(Dtype.Bool);
         Assert.Equal([1, -1, 2], ints.ToArray<int>());
         Assert.Equal([true, true, true], flags.ToArray<bool>());
+        using Tensor longs = x.To(ScalarType.Long);
+        using Tensor bits = F32([1], 1).View(ScalarType.Int);
+        Assert.Equal([1L, -1L, 2L], longs.ToArray<long>());
+        Assert.Equal([0x3F800000], bits.ToArray<int>());
     }
 }

@@ -17,6 +17,18 @@ public class CoreTypeTests
         int[] permutation = first.Permutation(10);
         Assert.Equal(permutation, second.Permutation(10));
         Assert.Equal(Enumerable.Range(0, 10), permutation.Order());
+
+        // Threads drawing from the process default at once leave it drawing.
+        Thread[] threads = [.. Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+        {
+            for (int i = 0; i < 1_000_000; i++)
+            {
+                RandomState.Default.NextUniform(0, 1);
+            }
+        }))];
+        Array.ForEach(threads, thread => thread.Start());
+        Array.ForEach(threads, thread => thread.Join());
+        Assert.NotEqual(RandomState.Default.NextUniform(0, 1), RandomState.Default.NextUniform(0, 1));
     }
 
     [Fact]

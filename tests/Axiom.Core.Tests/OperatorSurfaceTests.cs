@@ -1,3 +1,4 @@
+using Scorch.Bindings;
 using static Axiom.Core.Tests.Check;
 
 namespace Axiom.Core.Tests;
@@ -24,10 +25,12 @@ public class OperatorSurfaceTests
         using Tensor bits = Tensor.FromArray<int>([12, 10], [2]).BitwiseAnd(6);
         Values([3], [0, 1, 1], greater);
         Values([3], [1, 0, 0], lessEqual);
+        Assert.Equal([false, true, true], greater.ToArray<bool>());
         Assert.Equal([4, 2], bits.ToArray<int>());
 
         // Cumulative, sort and topk.
         using Tensor unsorted = Tensor.FromArray([3.0, 1, 2], [3], Dtype.Float64);
+        unsorted.RequiresGrad = true;
         using Tensor cumsum = unsorted.Cumsum(0);
         using Tensor cumprod = unsorted.Cumprod(0);
         (Tensor sorted, Tensor order) = unsorted.Sort();
@@ -38,6 +41,17 @@ public class OperatorSurfaceTests
         Values([3], [1, 2, 0], order);
         Values([2], [3, 2], top);
         Values([2], [0, 2], topIndices);
+        Assert.Equal([1L, 2L, 0L], order.ToArray<long>());
+        Assert.False(order.RequiresGrad);
+        using Tensor argsort = unsorted.Argsort();
+        using Tensor nonzero = unsorted.Nonzero();
+        using Tensor finite = unsorted.Isfinite();
+        using Tensor wide = F32([1, 2], 2).Cumsum(0, ScalarType.Double);
+        Assert.Equal([1L, 2L, 0L], argsort.ToArray<long>());
+        Assert.Equal([0L, 1L, 2L], nonzero.ToArray<long>());
+        Assert.Equal([true, true, true], finite.ToArray<bool>());
+        Assert.False(finite.RequiresGrad);
+        Assert.Equal([1.0, 3.0], wide.ToArray<double>());
 
         // Linear algebra.
         using Tensor m = Tensor.FromArray([2.0, 1, 1, 3], [2, 2], Dtype.Float64);

@@ -41,6 +41,19 @@ public sealed class SafetensorsTests : IDisposable
         using Tensor fraction = F32([-0.1, 3.25e10], 2);
         Safetensors.Save(new Dictionary<string, Tensor> { ["x"] = fraction }, path);
         Assert.Equal(fraction.ToArray(), Safetensors.Load(path)["x"].ToArray());
+
+        // A shard past 2 GB: its one tensor lies after a gap that the file leaves sparse.
+        string large = Path.Combine(directory, "large.safetensors");
+        byte[] header = Encoding.UTF8.GetBytes("{\"x\":{\"dtype\":\"F32\",\"shape\":[1],\"data_offsets\":[2147483648,2147483652]}}");
+        using (FileStream file = File.Create(large))
+        {
+            file.Write(BitConverter.GetBytes((ulong)header.Length));
+            file.Write(header);
+            file.Seek(1L << 31, SeekOrigin.Current);
+            file.Write(BitConverter.GetBytes(1.5f));
+        }
+
+        Values([1], [1.5], Safetensors.Load(large)["x"]);
     }
 
     [Theory]

@@ -78,6 +78,10 @@ public class TensorTests
         Values([2, 3], [-9, -19, -29, -8, -18, -28], difference);
         Values([2, 3], [10, 20, 30, 20, 40, 60], product);
         Values([2, 1], [-1, -2], negated);
+
+        using Tensor empty = Tensor.Zeros([0], Dtype.Float32);
+        using Tensor stillEmpty = empty + F32([1], 1);
+        Values([0], [], stillEmpty);
     }
 
     [Fact]
