@@ -19,16 +19,16 @@ public readonly struct Scalar
     }
 
     /// <summary>An integer operand.</summary>
-    public static implicit operator Scalar(long value) => new(new ScorchScalar { Tag = 0, I = value });
+    public static implicit operator Scalar(long value) => new(new ScorchScalar { Tag = ScalarTag.I64, I = value });
 
     /// <summary>An integer operand.</summary>
-    public static implicit operator Scalar(int value) => new(new ScorchScalar { Tag = 0, I = value });
+    public static implicit operator Scalar(int value) => new(new ScorchScalar { Tag = ScalarTag.I64, I = value });
 
     /// <summary>A floating-point operand.</summary>
-    public static implicit operator Scalar(double value) => new(new ScorchScalar { Tag = 1, D = value });
+    public static implicit operator Scalar(double value) => new(new ScorchScalar { Tag = ScalarTag.F64, D = value });
 
     /// <summary>A floating-point operand.</summary>
-    public static implicit operator Scalar(float value) => new(new ScorchScalar { Tag = 1, D = value });
+    public static implicit operator Scalar(float value) => new(new ScorchScalar { Tag = ScalarTag.F64, D = value });
 
     /// <summary>A boolean operand.</summary>
     public static implicit operator Scalar(bool value) => new(new ScorchScalar { Tag = 2, I = value ? 1 : 0 });

@@ -689,7 +689,7 @@ public sealed class Tensor : IDisposable
     /// <returns>A new tensor the caller owns.</returns>
     /// <exception cref="ArgumentException"><paramref name="data"/> has a different length than the product of <paramref name="shape"/>.</exception>
     public static Tensor FromArray(ReadOnlySpan<double> data, ReadOnlySpan<long> shape, Dtype dtype, Device? device = null)
-        => FromArrayCore(data, shape, loadScalar: ScalarType.F64, dtype, device);
+        => FromArrayCore(data, shape, loadScalar: ScalarType.Double, dtype, device);
 
     /// <summary>
     /// Creates a tensor holding the supplied values in row-major order, stored in the runtime's
@@ -701,7 +701,7 @@ public sealed class Tensor : IDisposable
     /// <returns>A new tensor the caller owns.</returns>
     /// <exception cref="ArgumentException"><paramref name="data"/> has a different length than the product of <paramref name="shape"/>.</exception>
     public static Tensor FromArray(ReadOnlySpan<double> data, ReadOnlySpan<long> shape, Device? device = null)
-        => FromArrayCore(data, shape, loadScalar: ScalarType.F64, Core.Dtype.Default, device);
+        => FromArrayCore(data, shape, loadScalar: ScalarType.Double, Core.Dtype.Default, device);
 
     /// <summary>
     /// Shared path of the <c>FromArray</c> overloads: <paramref name="loadScalar"/> describes how

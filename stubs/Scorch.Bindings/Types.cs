@@ -13,7 +13,6 @@ public enum ScalarType
     Half = 5,
     Float = 6,
     Double = 7,
-    F64 = Double,
     Bool = 11,
     BFloat16 = 15,
 }
