@@ -15,8 +15,7 @@ internal static class HostMarshal
     /// <summary>
     /// Staging always goes through CPU memory; StoreRaw first copies any device tensor here.
     /// </summary>
-    private static readonly ScorchDevice Cpu =
-        new ScorchDevice { Type = (sbyte)DeviceType.Cpu, Index = -1 };
+    private static readonly ScorchDevice Cpu = Device.Cpu.Raw;
 
     /// <summary>
     /// Wraps an unmanaged array as a tensor by materializing it through <c>from_file</c>.

@@ -85,14 +85,12 @@ public sealed class RandomState
     public double NextNormal(double mean, double standardDeviation)
     {
         using Lock.Scope held = this.gate.EnterScope();
-        double normal;
         // Box–Muller yields two standard normals per draw. The cached one is scaled by the mean
         // and deviation of the call that consumes it.
         if (this.spareNormal is { } spare)
         {
-            normal = spare;
             this.spareNormal = null;
-            return mean + (standardDeviation * normal);
+            return mean + (standardDeviation * spare);
         }
 
         double uniform1;

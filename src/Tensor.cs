@@ -1131,13 +1131,12 @@ public sealed class Tensor : IDisposable
 
         // factor scales other, so each element becomes this minus factor times other. For example,
         // 1.0 with other 0.5 and factor 0.1 becomes 0.95.
-        var scaled = new ScorchScalar { Tag = ScalarTag.F64, D = factor };
         using ScorchHandle detached = ScorchOp.Invoke(() => Operators.detach(handle.Value));
         // The subtraction goes through a detached alias of this tensor's handle, so it changes
         // this tensor's data without being recorded for Backward. The using declaration releases
         // the alias at method exit, and the handle that sub_ returns is released at once, because
         // only the change to the data is wanted.
-        ScorchOp.Invoke(() => Operators.sub__Tensor(detached.Value, other.handle.Value, scaled)).Dispose();
+        ScorchOp.Invoke(() => Operators.sub__Tensor(detached.Value, other.handle.Value, RawScalar(factor))).Dispose();
         GC.KeepAlive(other);
     }
 
