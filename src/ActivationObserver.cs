@@ -154,6 +154,6 @@ public sealed class ActivationObserver
             scale = System.Math.Max(scale, (double)System.Half.Epsilon);
         }
 
-        return Tensor.Full([1], (Scalar)scale, this.dtype, this.device);
+        return Tensor.Full([1], scale, this.dtype, this.device);
     }
 }

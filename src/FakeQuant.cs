@@ -169,10 +169,10 @@ public static class FakeQuant
             using var detached = source.Detach();
             using var abs = detached.Abs();
             using var amax = abs.Amax(reduceDims, keepDim: true);
-            using var raw = amax.Div((Scalar)scheme.QMax);
+            using var raw = amax.Div(scheme.QMax);
             // The floor only matters for an all-zero unit: amax 0 gives 0 / qMax = 0, which is
             // lifted to 1e-12 so the Div below never computes 0/0.
-            return raw.ClampMin((Scalar)ScaleFloor);
+            return raw.ClampMin(ScaleFloor);
         }
     }
 
@@ -184,10 +184,10 @@ public static class FakeQuant
         // The keepDim scale broadcasts against the source, one value per reduced unit.
         using var normalized = source.Div(scale);
         using var rounded = RoundStraightThrough(normalized);
-        using var floored = rounded.ClampMin((Scalar)scheme.QMin);
+        using var floored = rounded.ClampMin(scheme.QMin);
         // Example with int8 and scale 0.1: 13.0 becomes 130, rounds to 130, saturates to 127 and
         // dequantizes to 12.7. Its gradient is zero because the clamp is flat there.
-        using var clamped = floored.ClampMax((Scalar)scheme.QMax);
+        using var clamped = floored.ClampMax(scheme.QMax);
         return clamped.Mul(scale);
     }
 

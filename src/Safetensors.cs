@@ -442,7 +442,7 @@ public static class Safetensors
 
         foreach (KeyValuePair<string, Tensor> entry in tensors)
         {
-            long size = (long)entry.Value.Count * entry.Value.Dtype.ByteSize;
+            long size = entry.Value.Count * entry.Value.Dtype.ByteSize;
             totalSize += size;
 
             if (current.Count > 0 && used + size > maxShardSize)

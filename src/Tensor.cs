@@ -1766,7 +1766,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended._addmm_activation" />
     public Tensor AddmmActivation(Tensor mat1, Tensor mat2, Scalar? beta = null, Scalar? alpha = null, bool useGelu = false)
-        => FromInvocation(ScorchOp.Invoke(() => Operators._addmm_activation(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw, useGelu)), this.Dtype, this.Device, this, mat1, mat2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators._addmm_activation(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw, useGelu)), this.Dtype, this.Device, this, mat1, mat2);
 
     /// <inheritdoc cref="TensorExtended._autocast_to_full_precision" />
     public Tensor AutocastToFullPrecision(bool cudaEnabled, bool cpuEnabled)
@@ -1878,27 +1878,27 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Addbmm" />
     public Tensor Addbmm(Tensor batch1, Tensor batch2, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addbmm(Handle.Value, batch1.Handle.Value, batch2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, batch1, batch2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addbmm(Handle.Value, batch1.Handle.Value, batch2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, batch1, batch2);
 
     /// <inheritdoc cref="TensorExtended.Addcdiv" />
     public Tensor Addcdiv(Tensor tensor1, Tensor tensor2, Scalar? value = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addcdiv(Handle.Value, tensor1.Handle.Value, tensor2.Handle.Value, (value ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, tensor1, tensor2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addcdiv(Handle.Value, tensor1.Handle.Value, tensor2.Handle.Value, (value ?? 1).Raw)), this.Dtype, this.Device, this, tensor1, tensor2);
 
     /// <inheritdoc cref="TensorExtended.Addcmul" />
     public Tensor Addcmul(Tensor tensor1, Tensor tensor2, Scalar? value = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addcmul(Handle.Value, tensor1.Handle.Value, tensor2.Handle.Value, (value ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, tensor1, tensor2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addcmul(Handle.Value, tensor1.Handle.Value, tensor2.Handle.Value, (value ?? 1).Raw)), this.Dtype, this.Device, this, tensor1, tensor2);
 
     /// <inheritdoc cref="TensorExtended.Addmm" />
     public Tensor Addmm(Tensor mat1, Tensor mat2, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addmm(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, mat1, mat2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addmm(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, mat1, mat2);
 
     /// <inheritdoc cref="TensorExtended.Addmv" />
     public Tensor Addmv(Tensor mat, Tensor vec, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addmv(Handle.Value, mat.Handle.Value, vec.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, mat, vec);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addmv(Handle.Value, mat.Handle.Value, vec.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, mat, vec);
 
     /// <inheritdoc cref="TensorExtended.Addr" />
     public Tensor Addr(Tensor vec1, Tensor vec2, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.addr(Handle.Value, vec1.Handle.Value, vec2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, vec1, vec2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.addr(Handle.Value, vec1.Handle.Value, vec2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, vec1, vec2);
 
     /// <inheritdoc cref="TensorExtended.Adjoint" />
     public Tensor Adjoint()
@@ -2015,7 +2015,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Baddbmm" />
     public Tensor Baddbmm(Tensor batch1, Tensor batch2, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.baddbmm(Handle.Value, batch1.Handle.Value, batch2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, batch1, batch2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.baddbmm(Handle.Value, batch1.Handle.Value, batch2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, batch1, batch2);
 
     /// <inheritdoc cref="TensorExtended.Bincount" />
     public Tensor Bincount(Tensor weights = null, long minlength = 0)
@@ -2237,7 +2237,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Dist" />
     public Tensor Dist(Tensor other, Scalar? p = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.dist(Handle.Value, other.Handle.Value, (p ?? (Scalar)2).Raw)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.dist(Handle.Value, other.Handle.Value, (p ?? 2).Raw)), this.Dtype, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.Div(Scalar)" />
     public Tensor Div(Scalar other)
@@ -2409,7 +2409,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Hardshrink" />
     public Tensor Hardshrink(Scalar? lambd = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.hardshrink(Handle.Value, (lambd ?? (Scalar)0.5).Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.hardshrink(Handle.Value, (lambd ?? 0.5).Raw)), this.Dtype, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Heaviside" />
     public Tensor Heaviside(Tensor values)
@@ -2417,7 +2417,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Histc" />
     public Tensor Histc(long bins = 100, Scalar? min = null, Scalar? max = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.histc(Handle.Value, bins, (min ?? (Scalar)0).Raw, (max ?? (Scalar)0).Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.histc(Handle.Value, bins, (min ?? 0).Raw, (max ?? 0).Raw)), this.Dtype, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Histogram(long,double[],Tensor,bool)" />
     public (Tensor Hist, Tensor BinEdges) Histogram(
@@ -2462,7 +2462,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.IndexAdd" />
     public Tensor IndexAdd(long dim, Tensor index, Tensor source, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.index_add(Handle.Value, dim, index.Handle.Value, source.Handle.Value, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, index, source);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.index_add(Handle.Value, dim, index.Handle.Value, source.Handle.Value, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, index, source);
 
     /// <inheritdoc cref="TensorExtended.IndexCopy" />
     public Tensor IndexCopy(long dim, Tensor index, Tensor source)
@@ -2848,7 +2848,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Norm(Scalar)" />
     public Tensor Norm(Scalar? p = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.norm_Scalar(Handle.Value, (p ?? (Scalar)2).Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.norm_Scalar(Handle.Value, (p ?? 2).Raw)), this.Dtype, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.NotEqual(Scalar)" />
     public Tensor NotEqual(Scalar other)
@@ -3100,7 +3100,7 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Sspaddmm" />
     public Tensor Sspaddmm(Tensor mat1, Tensor mat2, Scalar? beta = null, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.sspaddmm(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? (Scalar)1).Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, mat1, mat2);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.sspaddmm(Handle.Value, mat1.Handle.Value, mat2.Handle.Value, (beta ?? 1).Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, mat1, mat2);
 
     /// <inheritdoc cref="TensorExtended.Std(bool)" />
     public Tensor Std(bool unbiased = true)
@@ -3127,11 +3127,11 @@ public sealed class Tensor : IDisposable
 
     /// <inheritdoc cref="TensorExtended.Subtract(Scalar,Scalar?)" />
     public Tensor Subtract(Scalar other, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.subtract_Scalar(Handle.Value, other.Raw, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.subtract_Scalar(Handle.Value, other.Raw, (alpha ?? 1).Raw)), this.Dtype, this.Device, this);
 
     /// <inheritdoc cref="TensorExtended.Subtract(Tensor,Scalar?)" />
     public Tensor Subtract(Tensor other, Scalar? alpha = null)
-        => FromInvocation(ScorchOp.Invoke(() => Operators.subtract_Tensor(Handle.Value, other.Handle.Value, (alpha ?? (Scalar)1).Raw)), this.Dtype, this.Device, this, other);
+        => FromInvocation(ScorchOp.Invoke(() => Operators.subtract_Tensor(Handle.Value, other.Handle.Value, (alpha ?? 1).Raw)), this.Dtype, this.Device, this, other);
 
     /// <inheritdoc cref="TensorExtended.SumToSize" />
     public Tensor SumToSize(long[] size)
