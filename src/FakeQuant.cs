@@ -81,8 +81,8 @@ public static class FakeQuant
         }
 
         var reduceDims = QuantizedTensor.ReduceDims(source.Rank, scheme);
-        using var ssteScale = DerivedScale(source, reduceDims, scheme);
-        return FakeQuantize(source, ssteScale, scheme);
+        using var scale = DerivedScale(source, reduceDims, scheme);
+        return FakeQuantize(source, scale, scheme);
     }
 
     /// <summary>
@@ -114,8 +114,8 @@ public static class FakeQuant
         }
 
         var reduceDims = QuantizedTensor.ReduceDims(source.Rank, scheme);
-        using var ssteScale = DerivedScale(source, reduceDims, scheme);
-        return FakeQuantize(source, ssteScale, scheme);
+        using var scale = DerivedScale(source, reduceDims, scheme);
+        return FakeQuantize(source, scale, scheme);
     }
 
     // Group-wise weight: split the fan-in axis into (numGroups, groupSize), give each group its

@@ -213,11 +213,11 @@ public sealed class QuantizedTensor : IDisposable
         // Everything, including the multiply by the activation scale, runs in the weight scale's
         // dtype.
         Dtype compute = weightScales.Dtype;
-        using Tensor activationValues32 = activationValues.Cast(compute);
-        using Tensor weightValues32 = weightValues.Cast(compute);
-        using Tensor weightZero32 = weightZeroPoints.Cast(compute);
-        using Tensor weightCorrection = weightValues32.Sub(weightZero32);
-        using Tensor product = activationValues32.Matmul(weightCorrection);
+        using Tensor activationCast = activationValues.Cast(compute);
+        using Tensor weightCast = weightValues.Cast(compute);
+        using Tensor weightZeroCast = weightZeroPoints.Cast(compute);
+        using Tensor weightCorrection = weightCast.Sub(weightZeroCast);
+        using Tensor product = activationCast.Matmul(weightCorrection);
         using Tensor weighted = product.Mul(weightScales);
         return weighted.Mul(activationScales);
     }
